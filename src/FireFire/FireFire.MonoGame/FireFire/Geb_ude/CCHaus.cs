@@ -1,0 +1,14 @@
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+using CocosSharp;
+
+
+namespace FireFire
+{
+    public enum HausTyp
+    {
+        Zufall,
+        BetonStein,
+        BackSteinRot,
+    }
+}

@@ -1,0 +1,13 @@
+namespace FireFire
+{
+    public enum DachTyp
+    {
+        Zufall,
+
+        HellBlau,
+        HellRot,
+        
+        DunkelBlau,
+        DunkelRot,
+    }
+}

@@ -1,0 +1,20 @@
+namespace FireFire
+{
+    public interface ICollectable
+    {
+        bool IsCollectAllowed
+        {
+            get;
+            set;
+        }
+
+        int Punkte
+        {
+            get;
+        }
+
+        void Collected();
+
+        void NotCollected();
+    }
+}

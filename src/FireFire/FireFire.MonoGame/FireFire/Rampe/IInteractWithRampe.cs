@@ -1,0 +1,7 @@
+namespace FireFire
+{
+    public interface IInteractWithRampe
+    {
+        void DoReaktOnReaktiveRampe();
+    }
+}

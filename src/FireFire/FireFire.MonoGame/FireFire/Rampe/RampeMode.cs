@@ -1,0 +1,9 @@
+namespace FireFire
+{
+    public enum RampeMode
+    {
+        Normal,
+        Reaktiv,
+        Eisen
+    }
+}

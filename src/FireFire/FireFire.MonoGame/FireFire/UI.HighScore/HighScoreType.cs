@@ -1,0 +1,11 @@
+namespace FireFire
+{
+    public enum HighScoreType
+    {
+        Local       ,
+        LastHour    ,
+        LastDay     ,
+        LastWeek    ,
+        WorldBest   ,
+    }
+}

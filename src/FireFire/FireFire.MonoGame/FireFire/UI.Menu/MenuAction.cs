@@ -1,0 +1,11 @@
+namespace FireFire.UI
+{
+    public enum MenuAction
+    {
+        StartGame,
+        HighScore,
+        Help,
+        Upgrade,
+        ExitGame,
+    }
+}

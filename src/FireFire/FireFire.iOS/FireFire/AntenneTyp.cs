@@ -1,0 +1,11 @@
+namespace FireFire
+{
+    public enum AntenneTyp
+    {
+        Zufall,
+        Ukw,
+        Satellit,
+        
+        Keine = 99,
+    }
+}

@@ -1,0 +1,9 @@
+namespace FireFire
+{
+	public class Mission2
+	{
+		public Mission2()
+		{
+		}
+	}
+}
