@@ -1,0 +1,33 @@
+// Stand-in for Box2D (Box2D.Dynamics.Contacts: b2Contact, b2ContactEdge), one contact per touching fixture pair.
+using Box2D.Dynamics;
+
+namespace Box2D.Dynamics.Contacts
+{
+    public class b2Contact
+    {
+        internal readonly b2Fixture a, b;
+        internal bool reported;
+        internal int stamp;
+
+        internal b2Contact(b2Fixture a, b2Fixture b)
+        {
+            this.a = a;
+            this.b = b;
+        }
+
+        public b2Fixture GetFixtureA() => a;
+        public b2Fixture GetFixtureB() => b;
+    }
+
+    public class b2ContactEdge
+    {
+        internal b2ContactEdge(b2Contact contact, b2ContactEdge next)
+        {
+            Contact = contact;
+            Next = next;
+        }
+
+        public b2Contact Contact { get; }
+        public b2ContactEdge Next { get; }
+    }
+}
