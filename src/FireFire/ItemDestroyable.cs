@@ -156,26 +156,7 @@ namespace FireFire
 
         protected void GenerateBonusItemsAfterDestroy()
         {
-            if (BonusItems != null)
-            {
-                foreach (var item in BonusItems)
-                {
-                    var sprite = ItemGenerator.GenerateItem(item.ToString());
-                    sprite.Position = this.Position;
-                    LM.I.Level.Movables.Add(sprite);
-                }
-
-            }
-            else
-            {
-                var count = CCRandom.GetRandomInt(1, 5);
-                for (int i = 0; i < count; i++)
-                {
-                    var sp = new ItemCoin();
-                    sp.Position = this.Position;
-                    LM.I.Level.Movables.Add(sp);
-                }
-            }
+            GenerateBonusItems(BonusItems);
         }
 
         protected void ShowGlasSplitter()

@@ -489,7 +489,7 @@ namespace FireFire
             return null;
         }
         
-        public void BlockAllFenster(bool block)
+        public void BlockAllFenster(bool block = false)
         {            
             foreach (var w in Wohnungen)
             {

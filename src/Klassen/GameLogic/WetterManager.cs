@@ -57,7 +57,6 @@ namespace FireFire
             // Dunkler Hintergrund für Gewitter erstellen
             HimmelGewitter = new CCLayerGradient()
             {
-                Position = CCPoint.AnchorLowerLeft,
                 AnchorPoint = CCPoint.AnchorLowerLeft,
                 ContentSize = new CCSize(1200, 1800),
                 ScaleX = 1.6f,

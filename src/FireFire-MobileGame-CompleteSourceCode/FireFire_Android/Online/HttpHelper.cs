@@ -11,7 +11,7 @@ namespace FireFire
 {
     public class HttpHelper
     {
-        private const string PhpScriptUrl = "http://www.game-scores.example/software/firefire/OnlineHighScore.php";
+        private static readonly string PhpScriptUrl = Environment.GetEnvironmentVariable("FIREFIRE_SCORE_URL") is string url && url.Length > 0 ? url : "http://www.game-scores.example/software/firefire/OnlineHighScore.php";
 
         public static GeoLocation Location = new GeoLocation ();
 

@@ -8,5 +8,6 @@ namespace FireFire
     {
         Dunkel,
         Hell,
+        MittelDunkel,
     }
 }

@@ -5,6 +5,7 @@ using Box2D.Dynamics;
 using Box2D.Common;
 using Box2D.Collision.Shapes;
 using Box2D.Collision;
+using Box2D.Dynamics.Contacts;
 using CocosSharp;
 
 namespace FireFire

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using Box2D.Common;
 using Box2D.Collision.Shapes;
 using Box2D.Dynamics;
+using Box2D.Dynamics.Contacts;
 using Microsoft.Xna.Framework.Graphics;
 using CocosSharp;
 

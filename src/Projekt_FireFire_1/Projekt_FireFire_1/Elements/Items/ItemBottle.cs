@@ -4,7 +4,6 @@ using Box2D.Dynamics;
 using Box2D.Dynamics.Contacts;
 using CocosSharp;
 using System;
-using FireFire.Filters;
 
 namespace FireFire
 {

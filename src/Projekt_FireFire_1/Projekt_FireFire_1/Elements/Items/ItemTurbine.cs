@@ -2,7 +2,6 @@ using Box2D.Collision.Shapes;
 using Box2D.Common;
 using Box2D.Dynamics;
 using CocosSharp;
-using FireFire.Filters;
 using FireFire.UI;
 
 namespace FireFire

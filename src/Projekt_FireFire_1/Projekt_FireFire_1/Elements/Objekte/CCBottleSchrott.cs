@@ -3,7 +3,6 @@ using Box2D.Common;
 using Box2D.Dynamics;
 using CocosSharp;
 using System;
-using FireFire.Filters;
 
 namespace FireFire
 {

@@ -53,6 +53,13 @@ namespace FireFire
         Item = 0x0040,
 
         MiniItem = 0x0040,
+        Coin = 0x0080,
+        MoneyBag = 0x0100,
+        MoneyBox = 0x0200,
+        Flasche = 0x0400,
+        Tool = 0x0800,
+        Balken = 0x1000,
+        TheSon = 0x2000,
 
         /// <summary>
         /// All
