@@ -10,9 +10,11 @@ namespace FireFire
         protected ItemBase(CCSpriteFrame frame)
             : base(frame)
         {
-            IsCollectAllowed = true;
         }
 
+        /// <summary>
+        /// Nur erlaubt gesammelt (Aktions-Items, Muenzen, Geldsack); Spass-Items zerbrechen auf der Rampe (NotCollected).
+        /// </summary>
         public bool IsCollectAllowed { get; set; }
 
         public int Punkte { get; set; }

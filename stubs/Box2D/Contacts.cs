@@ -8,11 +8,14 @@ namespace Box2D.Dynamics.Contacts
         internal readonly b2Fixture a, b;
         internal bool reported;
         internal int stamp;
+        internal Box2D.Common.b2Vec2 va, vb; // the bodies' speeds when the touch began (before the push-out)
 
         internal b2Contact(b2Fixture a, b2Fixture b)
         {
             this.a = a;
             this.b = b;
+            va = a.Body.LinearVelocity;
+            vb = b.Body.LinearVelocity;
         }
 
         public b2Fixture GetFixtureA() => a;

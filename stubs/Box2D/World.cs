@@ -354,7 +354,14 @@ namespace Box2D.Dynamics
                         if (!c.reported && Pairable(c.a, c.b))
                         {
                             c.reported = true;
+                            // As in Box2D, BeginContact comes before the solver: it sees the speeds of the moment of touching.
+                            b2Body a = c.a.body, b = c.b.body;
+                            b2Vec2 da = Sub(a.vel, c.va), db = Sub(b.vel, c.vb);
+                            a.vel = c.va;
+                            b.vel = c.vb;
                             listener?.BeginContact(c);
+                            a.vel = Add(a.vel, da);
+                            b.vel = Add(b.vel, db);
                         }
                     }
                     else if (c.reported)

@@ -18,9 +18,20 @@ namespace FireFire.Tests
         public readonly Activity Main;
         public readonly CCGameView View;
 
+        // The score server's loopback port: HttpHelper reads its URL once, so it is set before any test runs the game;
+        // the port stays closed until a test starts stubs/ScoreServer on it.
+        public static readonly int ScorePort;
+
         static Game()
         {
+            if (Directory.Exists(DataFolder))
+                Directory.Delete(DataFolder, true);
             Environment.SetEnvironmentVariable("FIREFIRE_DATA", DataFolder);
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            ScorePort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Environment.SetEnvironmentVariable("FIREFIRE_SCORE_URL", "http://127.0.0.1:" + ScorePort + "/OnlineHighScore.php");
         }
 
         public Game()
@@ -59,6 +70,16 @@ namespace FireFire.Tests
             View.Tick(Frame);
             View.TouchEnded(at.X, at.Y);
             View.Tick(Frame);
+        }
+
+        // Arranges a dynamic body (once it exists, and active): at a world point (pixels), with a speed in m/s.
+        public void Place(CCPhysicsSprite sprite, CCPoint at, float vx, float vy)
+        {
+            Assert.True(RunUntil(() => sprite.Body != null, 1));
+            var body = sprite.Body;
+            body.SetActive(true);
+            body.SetTransform(new Box2D.Common.b2Vec2(at.X / Phys.PTM_RATIO, at.Y / Phys.PTM_RATIO), body.Angle);
+            body.ApplyLinearImpulse(new Box2D.Common.b2Vec2((vx - body.LinearVelocity.x) * body.Mass, (vy - body.LinearVelocity.y) * body.Mass), body.WorldCenter);
         }
 
         public IEnumerable<T> Nodes<T>() where T : CCNode

@@ -18,6 +18,7 @@ namespace FireFire
 		protected ItemAction(CCSpriteFrame frame)
 			: base(frame)
 		{
+			IsCollectAllowed = true;
 			Scale = WRS(1);
 		}
 
