@@ -22,8 +22,6 @@ namespace CocosSharp
         public static readonly CCPoint AnchorMiddleTop = new CCPoint(0.5f, 1);
         public static readonly CCPoint AnchorUpperLeft = new CCPoint(0, 1);
         public static readonly CCPoint AnchorUpperRight = new CCPoint(1, 1);
-
-        public override string ToString() => $"({X}, {Y})";
     }
 
     public struct CCSize
@@ -38,8 +36,6 @@ namespace CocosSharp
         }
 
         public CCPoint Center => new CCPoint(Width / 2, Height / 2);
-
-        public override string ToString() => $"{Width} x {Height}";
     }
 
     public struct CCRect
@@ -65,8 +61,6 @@ namespace CocosSharp
             float x = Math.Min(a.X, b.X), y = Math.Min(a.Y, b.Y);
             return new CCRect(x, y, Math.Max(a.X, b.X) - x, Math.Max(a.Y, b.Y) - y);
         }
-
-        public override string ToString() => $"[{Origin} {Size}]";
     }
 
     public struct CCVector2
