@@ -162,10 +162,6 @@ namespace CocosSharp
         public CCSpriteSheet(string plistFileName)
         {
             string file = Path.Combine(AppContext.BaseDirectory, CCApplication.ContentRoot, plistFileName);
-            if (!File.Exists(file))
-            {
-                throw new FileNotFoundException("Sprite sheet not found: " + file, file);
-            }
             XElement root;
             using (var reader = XmlReader.Create(file, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore }))
             {
@@ -184,7 +180,7 @@ namespace CocosSharp
             foreach (var frame in Pairs(dict["frames"]))
             {
                 var values = Pairs(frame.Value).ToDictionary(p => p.Key, p => p.Value.Value);
-                var n = Numbers(values.TryGetValue("frame", out var r) ? r : values["textureRect"]);
+                var n = Numbers(values["frame"]);
                 Frames.Add(new CCSpriteFrame(Texture, new CCRect(n[0], n[1], n[2], n[3]), frame.Key));
             }
         }
