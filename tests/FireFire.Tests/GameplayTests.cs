@@ -152,6 +152,8 @@ namespace FireFire.Tests
             Assert.True(g.RunUntil(() => g.Screen.Contains("\"Well Done!\""), 12));
             Assert.True(g.RunUntil(() => g.Scene.Children.FirstOrDefault() is ZwischenLayer, 6));
             Assert.True(g.RunUntil(() => g.Screen.Contains("\"Level 2\""), 1));
+            Assert.Contains("\"Points: " + LM.I.GlobalStatistics.Points + "\"", g.Screen);
+            Assert.DoesNotContain("Fires put out", g.Screen);
             g.Choose();
             Assert.True(g.RunUntil(() => g.Level is MissionGeneric && g.Level.Rampe != null, 10));
             Assert.Equal(2, LM.I.LevelCount);

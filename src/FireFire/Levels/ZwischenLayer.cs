@@ -3,7 +3,7 @@ using CocosSharp;
 namespace FireFire
 {
     /// <summary>
-    /// Zwischen zwei Levels: der erreichte Level und die Statistik bisher; das geloeschte Brandloch
+    /// Zwischen zwei Levels: der erreichte Level, die Punkte und die Muenzen bisher; das geloeschte Brandloch
     /// fuehrt weiter zu LM.I.Level.NextScene.
     /// </summary>
     public class ZwischenLayer : StageLayerBase
@@ -26,8 +26,6 @@ namespace FireFire
             {
                 "Level " + LM.I.LevelCount,
                 "Points: " + statistik.Points,
-                "Fires put out: " + statistik.KilledFire,
-                "Jumps: " + statistik.Jumps + " (failed: " + statistik.FailedJumps + ")",
                 "Coins: " + statistik.Coins,
             };
             for (int i = 0; i < zeilen.Length; i++)
