@@ -23,6 +23,7 @@ namespace FireFire
             }
             var player = new OsSound(name);
             player.Play();
+            player.player.Completion += (sender, e) => player.player.Release();
             lastPlay = DateTime.UtcNow;
         }
 

@@ -111,6 +111,11 @@ namespace Android.Media
         {
         }
 
+        public void Release()
+        {
+            IsPlaying = false;
+        }
+
         public void SetVolume(float left, float right)
         {
             leftVolume = left;

@@ -104,7 +104,10 @@ namespace FireFire.Tests
         {
             var g = Start();
             var grows = g.Level.GetWohnung(4, 0);
+            var durations = new System.Collections.Generic.List<TimeSpan>();
+            grows.FireStateChanged += e => durations.Add(e.BurnDuration);
             grows.Burn(1);
+            Assert.InRange(durations.Single(), TimeSpan.Zero, TimeSpan.FromSeconds(1)); // the fire is timed from its start
             var period = (float)grows.EncreasePeriod.TotalSeconds;
             g.Run(period - 0.5f);
             Assert.Equal(1, grows.BurnStufe);
@@ -244,6 +247,15 @@ namespace FireFire.Tests
             Assert.False(WetterManager.IsRainingNow);
             Assert.True(g.RunUntil(() => WetterManager.IsRainingNow, 30));
             Assert.Contains("CCParticleRain", g.Screen);
+
+            // the next storm rains again
+            wetter.StopRaining(true);
+            g.Run(21); // the dark sky fades out
+            Assert.False(WetterManager.IsRainingNow);
+            wetter.StartRaining();
+            Assert.True(g.RunUntil(() => WetterManager.IsRainingNow, 30));
+            g.Run(3);
+            Assert.Contains("emitting", g.Screen.Split('\n').Single(l => l.StartsWith("CCParticleRain")));
         }
 
         [Fact]

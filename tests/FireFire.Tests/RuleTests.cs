@@ -117,6 +117,15 @@ namespace FireFire.Tests
         }
 
         [Fact]
+        public void AFontIsReadFromItsFramesOneSignEach()
+        {
+            new Game();
+            var gold = GameAssets.GetFont("gold");
+            Assert.Equal("+0123456789", string.Concat(gold.Keys.OrderBy(c => c)));
+            Assert.Equal("gold-7.png", gold['7'].TextureFilename);
+        }
+
+        [Fact]
         public void OnlineLinesAreReadWithTheirEncodedNamesAndMalformedOnesSkipped()
         {
             string raw = "WorldBest|ab12|" + WebUtility.UrlEncode("Zoë | Ann") + "|4200|" + WebUtility.UrlEncode("Köln am Rhein") + "\r\n"

@@ -93,6 +93,27 @@ namespace FireFire.Tests
             game.Choose();
             Assert.True(game.RunUntil(() => InMenu(game), 1));
 
+            // a score from a device with a decimal comma still sends its place with decimal points
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + Game.ScorePort + "/");
+            listener.Start();
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                HttpHelper.Location = new GeoLocation(48.5, 9.25);
+                HighScore.Instance.AddScore("Florian", 12);
+                var posted = listener.GetContext();
+                Assert.Contains("&lat=48.5&lon=9.25", new StreamReader(posted.Request.InputStream).ReadToEnd());
+                posted.Response.Close();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                HttpHelper.Location = new GeoLocation();
+                listener.Stop();
+            }
+
             var start = new ProcessStartInfo("dotnet", "ScoreServer.dll " + Game.ScorePort)
             {
                 WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true,

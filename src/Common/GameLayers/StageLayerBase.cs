@@ -28,6 +28,7 @@ namespace FireFire
         private DateTime lastTouchTime;
         private List<CCTouch> lastTouches = null;
         private int movementCount = 0;
+        private static bool backPressed;
 
         public StageLayerBase() 
         {
@@ -134,7 +135,9 @@ namespace FireFire
             base.Visit();
             try
             {
-                if (Microsoft.Xna.Framework.Input.GamePad.GetState(Microsoft.Xna.Framework.PlayerIndex.One).Buttons.Back == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+                bool wasPressed = backPressed;
+                backPressed = Microsoft.Xna.Framework.Input.GamePad.GetState(Microsoft.Xna.Framework.PlayerIndex.One).Buttons.Back == Microsoft.Xna.Framework.Input.ButtonState.Pressed;
+                if (backPressed && !wasPressed)
                 {
                     OnAndroidBackButtonClicked();
                 }

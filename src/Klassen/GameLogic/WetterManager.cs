@@ -139,6 +139,7 @@ namespace FireFire
                 {
                     LM.I.Level.Layer.ScheduleOnce(t2 =>
                         {
+                            Rain.ResetSystem();
                             LM.I.Level.Layer.AddChild(Rain, 201);
                             BlendeRegenSound(true);
                         }, 3);

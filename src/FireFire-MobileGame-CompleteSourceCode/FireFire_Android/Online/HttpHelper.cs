@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -22,8 +23,8 @@ namespace FireFire
                         + "&name=" + HttpUtility.UrlEncode (score.Name) 
                         + "&score=" + score.Score
                         + "&onlid=" + HttpUtility.UrlEncode(HighScore.GetOnlinePlayerID())
-                        + "&lat=" + Location.Latitude
-                        + "&lon=" + Location.Longitude;
+                        + "&lat=" + Location.Latitude.ToString(CultureInfo.InvariantCulture)
+                        + "&lon=" + Location.Longitude.ToString(CultureInfo.InvariantCulture);
             
             await SendPostDataAsync (data);
         }

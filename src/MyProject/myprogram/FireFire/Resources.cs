@@ -10,7 +10,7 @@ namespace FireFire
         public static readonly CCSpriteSheet Movables = new CCSpriteSheet("Objects/Movable/Movables.plist");
         public static readonly CCSpriteSheet BuildItems = new CCSpriteSheet("Objects/Buildings/BuildItems.plist");
         public static readonly CCSpriteSheet Windows = new CCSpriteSheet("Objects/Buildings/Windows.plist");
-        public static readonly CCSpriteSheet Fonts;
+        public static readonly CCSpriteSheet Fonts = Movables;
 
 
        	static GameAssets()
@@ -102,7 +102,7 @@ namespace FireFire
 							break;
 						}
 						if(letter.StartsWith("_"))
-							letter = letter.ToLowerInvariant();
+							letter = letter.Substring(1).ToLowerInvariant();
 					}
 
                     if(!result.ContainsKey(letter[0]))

@@ -234,7 +234,7 @@ namespace FireFire
             stufe = stufe < 0 ? 0 : stufe;
             bool wasChangedStufe = BurnStufe != stufe;
             var islarger = BurnStufe < stufe;
-            bool wasBurning = BurnStufe == 0;
+            bool wasBurning = BurnStufe > 0;
             brandSchatten.Opacity = brandOpacityStep;
             BurnStufe = stufe;
             if (stufe == 0)
