@@ -103,7 +103,9 @@ namespace FireFire.Tests
                 Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
                 HttpHelper.Location = new GeoLocation(48.5, 9.25);
                 HighScore.Instance.AddScore("Florian", 12);
-                var posted = listener.GetContext();
+                var request = listener.GetContextAsync();
+                Assert.True(request.Wait(5000));
+                var posted = request.Result;
                 Assert.Contains("&lat=48.5&lon=9.25", new StreamReader(posted.Request.InputStream).ReadToEnd());
                 posted.Response.Close();
             }
