@@ -174,7 +174,7 @@ namespace FireFire
         public void Explode(int funkenZahl = 0)
         {
             IsExploded = true;
-            Wohnung.Burn(3);
+            Wohnung.Burn(CCWohnung.MaxBurn);
 
             Break();
 

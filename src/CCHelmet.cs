@@ -44,8 +44,8 @@ namespace FireFire
 			fixtureDef.density = 0.1f;
 			fixtureDef.friction = 0.3f;
 			fixtureDef.restitution = 0.3f;
-			fixtureDef.filter.categoryBits = 16;
-			fixtureDef.filter.maskBits = 103;
+			fixtureDef.filter.categoryBits = (ushort)Category.Schrott;
+			fixtureDef.filter.maskBits = (ushort)Category.Grenze + Boden + Protagonist + Rampe + Item;
 
 			Body.CreateFixture(fixtureDef);
 		}
@@ -64,7 +64,7 @@ namespace FireFire
 			if (otherFixture.Is(Category.Boden) && !timeToGo)
 			{
 				FadeOut(2, 5);
-				Body.FixtureList.SetFilterData(new b2Filter(16, 2, 0));
+				Body.FixtureList.SetFilterData(new b2Filter((ushort)Category.Schrott, Boden, 0));
 			}
 			else if (otherFixture.Is(Category.Rampe))
 			{

@@ -29,7 +29,7 @@ namespace FireFire
 
     static CCProtagonist()
     {
-      LastGaravityScale = 1;
+      LastGaravityScale = InitialGravityScale;
       LastRestitution = 0.7f;
       LastFriction = 0.3f;
     }
@@ -63,7 +63,7 @@ namespace FireFire
       fixture.density = 0.1f;
       fixture.restitution = 0.7f;
       fixture.friction = 0.3f;
-      fixture.filter.categoryBits = 4;
+      fixture.filter.categoryBits = (ushort)Category.Protagonist;
       fixture.filter.maskBits = this.GetCollisionMask(true);
       this.Body.CreateFixture(fixture);
       var circle2 = new b2CircleShape();
@@ -104,7 +104,7 @@ namespace FireFire
     public void SwitchWindowContact(bool on)
     {
       var mask = this.GetCollisionMask(on);
-      var filter = new b2Filter(4, mask, 0);
+      var filter = new b2Filter((ushort)Category.Protagonist, mask, 0);
       this.MainFixture.SetFilterData(filter);
     }
 
@@ -171,7 +171,7 @@ namespace FireFire
       LastGaravityScale = LastGaravityScale + 0.2f;
       if (LastGaravityScale > MaxGravityScale)
       {
-        LastGaravityScale = 2.5f;
+        LastGaravityScale = MaxGravityScale;
       }
       this.Body.GravityScale = LastGaravityScale;
     }
@@ -197,7 +197,7 @@ namespace FireFire
 
     public static void ResetItemProperties()
     {
-      LastGaravityScale = 1;
+      LastGaravityScale = InitialGravityScale;
       ResetRecoItemPropertiesOnly();
     }
 

@@ -128,8 +128,8 @@ namespace FireFire
       fixture.density = 0;
       fixture.restitution = 1;
       fixture.friction = 0.8f;
-      fixture.filter.categoryBits = 32;
-      fixture.filter.maskBits = 65535;
+      fixture.filter.categoryBits = (ushort)Category.Rampe;
+      fixture.filter.maskBits = (ushort)Category.Alles;
       return fixture;
     }
 

@@ -98,8 +98,8 @@ namespace FireFire
             fixture.restitution = 1.0f;
             fixture.friction = 0.0f;
             fixture.userData = FensterBereich;
-            fixture.filter.categoryBits = 0x0008;
-            fixture.filter.maskBits = 0x0001 ^ 0x0004;
+            fixture.filter.categoryBits = (ushort)Category.Fenster;
+            fixture.filter.maskBits = (ushort)(Category.Grenze ^ Category.Protagonist);
             Body.CreateFixture(fixture);
 
             var ciclr = new b2CircleShape();
@@ -108,8 +108,8 @@ namespace FireFire
             body.shape = ciclr;
             body.density = 0.100f;
             body.friction = 0.6f; ;
-            body.filter.categoryBits = 0x0008;
-            body.filter.maskBits = 0x0001 ^ 0x0004;
+            body.filter.categoryBits = (ushort)Category.Fenster;
+            body.filter.maskBits = (ushort)(Category.Grenze ^ Category.Protagonist);
             body.isSensor = true;
             Body.CreateFixture(body);
         }

@@ -518,7 +518,7 @@ namespace FireFire
 
                 if (CreatedDurchBodenAufschlag)
                 {
-                    fix.filter.maskBits ^= 32;
+                    fix.filter.maskBits ^= (ushort)Category.Rampe;
                 }
 
                 Body.CreateFixture(fix);

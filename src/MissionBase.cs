@@ -288,7 +288,7 @@ namespace FireFire
             var list = new List<CCWohnung>();
             foreach(var w in Wohnungen)
             {
-                if (w.BurnStufe < 3) list.Add(w);
+                if (w.BurnStufe < CCWohnung.MaxBurn) list.Add(w);
             }
 
             if (list.Count > 0)

@@ -77,7 +77,7 @@ namespace FireFire
 					{
 						var wohnung = GetWohnungen(WSelector.NotBurning).Zufall();
 						wohnung.Fenster.Break();
-						wohnung.Burn(3);
+						wohnung.Burn(CCWohnung.MaxBurn);
 					}
 				}, (1.3f * EtagenAnzahl));
 
