@@ -233,8 +233,8 @@ namespace FireFire
         protected bool IsThisTouched(CCPoint touch, CCEvent ccevent)
         {
             var scale = BoundingBoxTransformedToWorld.Size.Width / BoundingBox.Size.Width;
-            var inflationX = (float)(40f*scale);
-            var inflationY = (float)(18 * scale);
+            var inflationX = 40f*scale;
+            var inflationY = 18 * scale;
 
             var x = BoundingBoxTransformedToWorld.Origin.X + inflationX;
             var y = BoundingBoxTransformedToWorld.Origin.Y - inflationY;
@@ -242,8 +242,7 @@ namespace FireFire
             var height = BoundingBoxTransformedToWorld.Size.Height + inflationY/2;
 
             var box = new CCRect(x, y, width, height);
-            bool ret = box.ContainsPoint(touch);
-            return ret;
+            return box.ContainsPoint(touch);
         }
 
         private void CreateGlasSplitter()

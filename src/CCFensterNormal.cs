@@ -32,14 +32,14 @@ namespace FireFire
                     var y = Position.Y + scale * 54;
                     points = new[] {
                         new CCPoint(x, y),
-                        new CCPoint(x + (float)(16 * scale), y + 1 * scale),
-                        new CCPoint(x + (float)(54 * scale), y + 1 * scale),
-                        new CCPoint(x + (float)(78 * scale), y + 2 * scale),
+                        new CCPoint(x + 16 * scale, y + 1 * scale),
+                        new CCPoint(x + 54 * scale, y + 1 * scale),
+                        new CCPoint(x + 78 * scale, y + 2 * scale),
 
-                        new CCPoint(x + 2f, y - (float)(47 * scale)),
-                        new CCPoint(x + (float)(20 * scale), y - (float)(45 * scale)),
-                        new CCPoint(x + (float)(54 * scale), y - (float)(41 * scale)),
-                        new CCPoint(x + (float)(62 * scale), y - (float)(41 * scale)),
+                        new CCPoint(x + 2f, y - 47 * scale),
+                        new CCPoint(x + 20 * scale, y - 45 * scale),
+                        new CCPoint(x + 54 * scale, y - 41 * scale),
+                        new CCPoint(x + 62 * scale, y - 41 * scale),
                     };
                 }
                 else
@@ -48,14 +48,14 @@ namespace FireFire
                     var y = Position.Y + scale * 54;
                     points = new[] {
                         new CCPoint(x, y),
-                        new CCPoint(x + (float)(16 * scale), y + 1 * scale),
-                        new CCPoint(x + (float)(154 * scale), y + 1 * scale),
-                        new CCPoint(x + (float)(178 * scale), y + 2 * scale),
+                        new CCPoint(x + 16 * scale, y + 1 * scale),
+                        new CCPoint(x + 154 * scale, y + 1 * scale),
+                        new CCPoint(x + 178 * scale, y + 2 * scale),
 
-                        new CCPoint(x + 2f, y - (float)(47 * scale)),
-                        new CCPoint(x + (float)(20 * scale), y - (float)(45 * scale)),
-                        new CCPoint(x + (float)(154 * scale), y - (float)(41 * scale)),
-                        new CCPoint(x + (float)(162 * scale), y - (float)(41 * scale)),
+                        new CCPoint(x + 2f, y - 47 * scale),
+                        new CCPoint(x + 20 * scale, y - 45 * scale),
+                        new CCPoint(x + 154 * scale, y - 41 * scale),
+                        new CCPoint(x + 162 * scale, y - 41 * scale),
                     };
                 }
 

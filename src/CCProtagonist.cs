@@ -56,7 +56,7 @@ namespace FireFire
       this.Body = world.CreateBody(bodyDef);
 
       var circle = new b2CircleShape();
-      ((b2Shape)circle).Radius = 0.8f;
+      circle.Radius = 0.8f;
 
       var fixture = new b2FixtureDef();
       fixture.shape = circle;
@@ -67,7 +67,7 @@ namespace FireFire
       fixture.filter.maskBits = this.GetCollisionMask(true);
       this.Body.CreateFixture(fixture);
       var circle2 = new b2CircleShape();
-      ((b2Shape)circle2).Radius = 1.2f; 
+      circle2.Radius = 1.2f; 
 
 
       this.LoadItemProperties();

@@ -33,7 +33,7 @@ namespace FireFire
 			bodyDefinition.type = b2BodyType.b2_dynamicBody; //for a dynamic body
 			bodyDefinition.fixedRotation = false; //so that sprite tilts
 			bodyDefinition.position = new b2Vec2 (PtM(Position.X), PtM(Position.Y)); //set its position
-			bodyDefinition.linearVelocity = new b2Vec2 ((float)CCRandom.Next(-4,4),3.0f); //set its linear speed
+			bodyDefinition.linearVelocity = new b2Vec2 (CCRandom.Next(-4,4),3.0f); //set its linear speed
 			Body = world.CreateBody (bodyDefinition);	
 
 			//Create a Shape Definition

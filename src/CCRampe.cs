@@ -178,7 +178,7 @@ namespace FireFire
         var breite = this.BoundingBoxTransformedToWorld.Size.Width / 2;
         var seitlicheDiff = hero.PositionX - this.PositionX;
         var seitlicheDiffZwischen0und1 = seitlicheDiff / breite;
-        var seitlicherAnschub = (float)(3 * seitlicheDiffZwischen0und1 * otherFixture.Body.GravityScale);
+        var seitlicherAnschub = 3 * seitlicheDiffZwischen0und1 * otherFixture.Body.GravityScale;
         float vertikalerAnschub = 0;
         if (hero.MaxErreichteHeight < hero.MaxJumpHeight || hero.MaxJumpHeight == 0)
         {
@@ -217,8 +217,7 @@ namespace FireFire
 
     private bool TouchStarted(CCTouch touch, CCEvent ccevent)
     {
-      var result = this.IsThisButtonTouched(touch.Location, ccevent);
-      if (result)
+      if (this.IsThisButtonTouched(touch.Location, ccevent))
       {
         return true;
       }

@@ -504,8 +504,7 @@ namespace FireFire
             {
                 var xx = PositionX + ScaledContentSize.Width/2;
                 var yy = PositionY + ScaledContentSize.Height / 2 + WMS(20f);
-                var p = new CCPoint( xx , yy);
-                return p;
+                return new CCPoint( xx , yy);
             }
         }
         public override void UpdateTransformByPhysics()

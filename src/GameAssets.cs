@@ -73,8 +73,7 @@ namespace FireFire
 		public static CCSpriteFrame GetWindowBroken(string typName)
 		{
 			string name = string.Format("WindowBroken-{0}.png", typName);
-			CCSpriteFrame result = Windows.Frames.Find(x => x.TextureFilename.Equals(name));
-			return result;
+			return Windows.Frames.Find(x => x.TextureFilename.Equals(name));
 		}
 		#endregion
 
@@ -115,8 +114,7 @@ namespace FireFire
 
 		public static CCSpriteFrame GetFontChar(char sign, string nameOfFont)
 		{
-			var result = Movables.Frames.Find (x => x.TextureFilename.Equals(nameOfFont+"-"+sign+".png"));
-			return result;
+			return Movables.Frames.Find (x => x.TextureFilename.Equals(nameOfFont+"-"+sign+".png"));
 		}
 
 		#endregion

@@ -178,14 +178,12 @@ namespace FireFire
 
                 if (rnd == 1 || levelCount > 4 || punkte > 10000)
                 {
-                    var layer3 = WerbeLayer.GetScene(this.Window);
-                    Director.ReplaceScene(layer3);
+                    Director.ReplaceScene(WerbeLayer.GetScene(this.Window));
                     return;
                 }
             }
 
-            var layer4 = MainMenuLayer.GetScene(this.Window);
-            Director.ReplaceScene(layer4);
+            Director.ReplaceScene(MainMenuLayer.GetScene(this.Window));
         }
 
         float MyReferenzScale

@@ -59,8 +59,7 @@ namespace FireFire
         {
             get
             {
-                CCPoint pos = new CCPoint(PositionX + ScaledContentSize.Width / 2, PositionY + ScaledContentSize.Height / 2);
-                return pos;
+                return new CCPoint(PositionX + ScaledContentSize.Width / 2, PositionY + ScaledContentSize.Height / 2);
             }
         }
 
@@ -166,30 +165,24 @@ namespace FireFire
 
         private void DestroyMaschine()
         {
-            Action<float> ef = null;
             try
             {
                 if (joints != null)
                 {
                     GameSound.PlayBang(8);
-                    if (ef == null)
-                    {
-                        ef = new Action<float>(t =>
+                    this.ScheduleOnce(t =>
                             {
                                 for (int i = 0; i < joints.Count; i++)
                                 {
                                     if (joints[i].IsActive())
                                     {
                                         World.DestroyJoint(joints[i]);
-                                        IInteractWithRampe child = jointSprites[i];
-                                        child.DoReaktOnReaktiveRampe();
+                                        jointSprites[i].DoReaktOnReaktiveRampe();
                                     }
                                 }
                                 joints = null;
                                 this.CreateGlasSplitter();
-                            });
-                    }
-                    this.ScheduleOnce(ef, 0);
+                            }, 0);
                 }
             }
             catch

@@ -124,8 +124,6 @@ namespace FireFire
 
         protected void BEGIN_CHANGE_LEVEL()
         {
-            Action<float> action = null;
-            
             if (isGameOver) return;
             if (ChangeLevelHasBegan) return;
 
@@ -138,7 +136,7 @@ namespace FireFire
             BackgroundMusic.Stop();            
             GameSound.PlayBing();
             
-            Layer.ScheduleOnce(action ?? (action = (t) => {
+            Layer.ScheduleOnce((t) => {
 
                 RemoveProtagonistenAndRampe();
 
@@ -149,7 +147,7 @@ namespace FireFire
                     Layer.CleanupResourcen();
                     ChangeToNextLevel();
                 }, 3.5f);                                
-            }), 3);            
+            }, 3);            
         }
         
         #region Events
@@ -190,13 +188,13 @@ namespace FireFire
         
         public CCProtagonist AddProtagonist() {
 			float r = Layer.ReferenzScale;
-            int x = (int)CCRandom.GetRandomInt(20,
+            int x = CCRandom.GetRandomInt(20,
 					(int)Layer.VisibleBoundsWorldspace.Size.Width - 20);
 			int y = (int)(Layer.VisibleBoundsWorldspace.Size.Height - (200f * r));
 			y = Layer.Haus.GetJumpHeight() > y ?
             	y : (int)Layer.Haus.GetJumpHeight();
 			var min_y = (int)((500f) * r + Layer.LeerAbstand());
-			y = (int)CCRandom.GetRandomInt(min_y, y);
+			y = CCRandom.GetRandomInt(min_y, y);
 			var hero = new CCProtagonist();
 			
 			hero.Position = new CCPoint(x, y);
@@ -364,15 +362,13 @@ namespace FireFire
 
         private CCLabelTtf GetMittelInfoLabel(string text, CCColor3B color)
         {
-            var result = new CCLabelTtf(text, "berlin-sans", 56)
+            return new CCLabelTtf(text, "berlin-sans", 56)
 			{ 
 				Position = new CCPoint(Layer.VisibleBoundsWorldspace.Center.X, Layer.VisibleBoundsWorldspace.Center.Y + (250 * Layer.ReferenzScale)),
 				Color = color, HorizontalAlignment = CCTextAlignment.Center, 
 				VerticalAlignment = CCVerticalTextAlignment.Center, 
 				AnchorPoint = CCPoint.AnchorMiddle
 			};
-
-            return result;
         }
        
         private CCLabelTtf GetMittelInfoLabel(string text) { return GetMittelInfoLabel(text, CCColor3B.Black); }
@@ -470,12 +466,12 @@ namespace FireFire
         /// <returns>The percent.</returns>
         public float BurningPercent()
         {
-            return (float)GetWohnungen(WSelector.Burning).Count / (float)Wohnungen.Count;
+            return (float)GetWohnungen(WSelector.Burning).Count / Wohnungen.Count;
         }
 
         public float BrokenPercent()
         {
-            return (float)GetWohnungen(WSelector.Broken).Count / (float)Wohnungen.Count;
+            return (float)GetWohnungen(WSelector.Broken).Count / Wohnungen.Count;
         }
 
 		#endregion

@@ -58,8 +58,7 @@ namespace FireFire
 					{
 						if (EtagenAnzahl > 3)
 						{
-							bool bx = CCRandom.GetRandomInt(0, 13 - EtagenAnzahl) == 0;
-							if (bx) zufallWohnung.Fenster.Break();
+							if (CCRandom.GetRandomInt(0, 13 - EtagenAnzahl) == 0) zufallWohnung.Fenster.Break();
 						}
 					}, 1.3f);
 				}, CCRandom.GetRandomFloat(0.2f, 3.2f));
@@ -272,7 +271,7 @@ namespace FireFire
 			}
 			catch { }
 
-			var droppedJumpsRelation = (1 - (double)failedJumps / (double)heroJumps);
+			var droppedJumpsRelation = (1 - (double)failedJumps / heroJumps);
 			int diamantCount = (int)(heroMaxSerialJumps * droppedJumpsRelation);
 
 			diamantCount = diamantCount > 5 ? 5 : diamantCount;

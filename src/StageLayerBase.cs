@@ -14,10 +14,10 @@ namespace FireFire
                 if (ReferenzScaleGlobal !=0) return ReferenzScaleGlobal;
                 float width = VisibleBoundsWorldspace.Size.Width;
                 float height = VisibleBoundsWorldspace.Size.Height;
-                float scale = (float)(height / 1800);
+                float scale = height / 1800;
                 if (1200 * scale > width)
                 {
-                    scale = (float)(width / 1200);
+                    scale = width / 1200;
                 }
                 ReferenzScaleGlobal = scale;
                 return scale;
