@@ -33,16 +33,16 @@ namespace FireFire
         {
 
             #region create body
-            b2BodyDef jumpingToyDef = new b2BodyDef();
+            b2BodyDef bodyDef = new b2BodyDef();
 
-            jumpingToyDef.type = b2BodyType.b2_dynamicBody;
-            jumpingToyDef.position = new b2Vec2(PtM(Position.X), PtM(Position.Y));
+            bodyDef.type = b2BodyType.b2_dynamicBody;
+            bodyDef.position = new b2Vec2(PtM(Position.X), PtM(Position.Y));
 
-            jumpingToyDef.linearVelocity = new b2Vec2(CCRandom.GetRandomFloat(-4, 4), CCRandom.GetRandomFloat(-4, -10));
-            jumpingToyDef.angularVelocity = CCRandom.GetRandomFloat(-1.8f, 1.8f);
-            jumpingToyDef.angle = angle;
+            bodyDef.linearVelocity = new b2Vec2(CCRandom.GetRandomFloat(-4, 4), CCRandom.GetRandomFloat(-4, -10));
+            bodyDef.angularVelocity = CCRandom.GetRandomFloat(-1.8f, 1.8f);
+            bodyDef.angle = angle;
 
-            Body = world.CreateBody(jumpingToyDef);
+            Body = world.CreateBody(bodyDef);
 
             if (Body != null)
             {

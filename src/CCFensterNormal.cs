@@ -77,11 +77,11 @@ namespace FireFire
 
                 if (!closed)
                 {
-                    this.ScheduleOnce(cf, .1f);
+                    this.ScheduleOnce(FlyDownSchrottTeile, .1f);
                 }
             }
         }
-        private void cf(float t)
+        private void FlyDownSchrottTeile(float t)
         {
             foreach (var ccFensterSchrott in schrottTeile)
             {

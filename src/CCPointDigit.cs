@@ -25,17 +25,17 @@ namespace FireFire
 			var shape = new b2PolygonShape();
 			shape.SetAsBox(0.2f, 0.2f);
 
-			var heroFixtureDef = new b2FixtureDef();
-			heroFixtureDef.shape = shape;
-			heroFixtureDef.density = 0.5f;
-			heroFixtureDef.friction = 0.8f;
+			var fixtureDef = new b2FixtureDef();
+			fixtureDef.shape = shape;
+			fixtureDef.density = 0.5f;
+			fixtureDef.friction = 0.8f;
 
-			heroFixtureDef.filter.categoryBits = 0;
-			heroFixtureDef.filter.maskBits = 0;
+			fixtureDef.filter.categoryBits = 0;
+			fixtureDef.filter.maskBits = 0;
 
 			if (Body != null)
 			{
-				Body.CreateFixture(heroFixtureDef);
+				Body.CreateFixture(fixtureDef);
 				Body.GravityScale = -1.2f;
 			}
 			else Parent.RemoveChild(this, true);

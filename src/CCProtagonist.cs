@@ -15,7 +15,7 @@ namespace FireFire
     private const float InitialGravityScale = 1f;
     public const float MaxGravityScale = 2.5f;
 
-    public static float LastGaravityScale;
+    public static float LastGravityScale;
     public static float LastRestitution;
     public static float LastFriction;
 
@@ -29,7 +29,7 @@ namespace FireFire
 
     static CCProtagonist()
     {
-      LastGaravityScale = InitialGravityScale;
+      LastGravityScale = InitialGravityScale;
       LastRestitution = 0.7f;
       LastFriction = 0.3f;
     }
@@ -161,43 +161,43 @@ namespace FireFire
 
     public void LoadItemProperties()
     {
-      this.Body.GravityScale = LastGaravityScale;
+      this.Body.GravityScale = LastGravityScale;
       this.MainFixture.Restitution = LastRestitution;
       this.MainFixture.Friction = LastFriction;
     }
 
     public void EncreaseGravity()
     {
-      LastGaravityScale = LastGaravityScale + 0.2f;
-      if (LastGaravityScale > MaxGravityScale)
+      LastGravityScale = LastGravityScale + 0.2f;
+      if (LastGravityScale > MaxGravityScale)
       {
-        LastGaravityScale = MaxGravityScale;
+        LastGravityScale = MaxGravityScale;
       }
-      this.Body.GravityScale = LastGaravityScale;
+      this.Body.GravityScale = LastGravityScale;
     }
 
     public void DecreaseGravity()
     {
-      if (LastGaravityScale > 1)
+      if (LastGravityScale > 1)
       {
-        LastGaravityScale = LastGaravityScale - 0.2f;
+        LastGravityScale = LastGravityScale - 0.2f;
       }
       else
       {
-        LastGaravityScale = LastGaravityScale - 0.1f;
+        LastGravityScale = LastGravityScale - 0.1f;
       }
 
-      if (LastGaravityScale < 0.7f)
+      if (LastGravityScale < 0.7f)
       {
-        LastGaravityScale = 0.7f;
+        LastGravityScale = 0.7f;
       }
 
-      this.Body.GravityScale = LastGaravityScale;
+      this.Body.GravityScale = LastGravityScale;
     }
 
     public static void ResetItemProperties()
     {
-      LastGaravityScale = InitialGravityScale;
+      LastGravityScale = InitialGravityScale;
       ResetRecoItemPropertiesOnly();
     }
 

@@ -126,11 +126,9 @@ namespace FireFire
 			float width = BoundingBox.Size.Width;
 			float height = BoundingBox.Size.Height;
 
-			CCRect bonustext = new CCRect (x,y, width, height);
+			CCRect bounds = new CCRect (x,y, width, height);
 
-			bool result = bonustext.ContainsPoint(touch);
-
-			return result;
+			return bounds.ContainsPoint(touch);
 		}
 
 		#endregion

@@ -14,10 +14,10 @@ namespace FireFire
 
     private readonly CCSprite schatten;
     private readonly CCEventListenerTouchOneByOne touchListener;
-    private Action<ICollectable> cm;
+    private Action<ICollectable> itemCollected;
     private CCSprite left;
     private CCSprite right;
-    private float refernenzBreite;
+    private float referenzBreite;
     private float nextWidth;
 
     public static CCRampe GetRampe(float referenzScale)
@@ -42,26 +42,26 @@ namespace FireFire
     {
       add
       {
-        Action<ICollectable> handler = this.cm;
+        Action<ICollectable> handler = this.itemCollected;
         Action<ICollectable> original;
         do
         {
           original = handler;
           var desired = (Action<ICollectable>)Delegate.Combine(original, value);
-          handler = Interlocked.CompareExchange(ref this.cm, desired, original);
+          handler = Interlocked.CompareExchange(ref this.itemCollected, desired, original);
         }
         while (handler != original);
       }
 
       remove
       {
-        Action<ICollectable> handler = this.cm;
+        Action<ICollectable> handler = this.itemCollected;
         Action<ICollectable> original;
         do
         {
           original = handler;
           var desired = (Action<ICollectable>)Delegate.Remove(original, value);
-          handler = Interlocked.CompareExchange(ref this.cm, desired, original);
+          handler = Interlocked.CompareExchange(ref this.itemCollected, desired, original);
         }
         while (handler != original);
       }
@@ -82,7 +82,7 @@ namespace FireFire
       this.AddEventListener(this.touchListener, this);
       this.AnchorPoint = CCPoint.AnchorMiddle;
       this.BlendFunc = CCBlendFunc.AlphaBlend;
-      this.refernenzBreite = this.ContentSize.Width;
+      this.referenzBreite = this.ContentSize.Width;
 
       this.left = new CCSprite(GameAssets.GetItem("RampeLeft-Normal"));
       this.left.AnchorPoint = CCPoint.AnchorLowerRight;
@@ -153,9 +153,9 @@ namespace FireFire
         if (item.IsCollectAllowed && this.Mode != RampeMode.Eisen)
         {
           item.Collected();
-          if (this.cm != null)
+          if (this.itemCollected != null)
           {
-            this.cm(item);
+            this.itemCollected(item);
           }
         }
         else
@@ -279,16 +279,15 @@ namespace FireFire
 
     protected bool IsThisButtonTouched(CCPoint touch, CCEvent ccevent)
     {
-      var zusgätlichTop = StageLayerBase.WRS(200);
+      var zusätzlichTop = StageLayerBase.WRS(200);
       var zusätzlichSeite = StageLayerBase.WRS(100);
       var x = this.BoundingBoxTransformedToWorld.Origin.X - zusätzlichSeite;
-      var y = this.BoundingBoxTransformedToWorld.Origin.Y - zusgätlichTop;
+      var y = this.BoundingBoxTransformedToWorld.Origin.Y - zusätzlichTop;
       var breite = this.BoundingBoxTransformedToWorld.Size.Width + 2 * zusätzlichSeite;
-      var höhe = this.BoundingBoxTransformedToWorld.Size.Height + zusgätlichTop * 1.5f;
-      var position = new CCRect(x, y, breite, höhe);
+      var höhe = this.BoundingBoxTransformedToWorld.Size.Height + zusätzlichTop * 1.5f;
+      var touchArea = new CCRect(x, y, breite, höhe);
 
-      var result = position.ContainsPoint(touch);
-      return result;
+      return touchArea.ContainsPoint(touch);
     }
 
     public RampeMode Mode
@@ -346,7 +345,7 @@ namespace FireFire
 
     public void MakeLonger()
     {
-      this.nextWidth = this.ContentSize.Width + this.refernenzBreite * 0.3f;
+      this.nextWidth = this.ContentSize.Width + this.referenzBreite * 0.3f;
       if (this.nextWidth < 650)
       {
         setup.BodySizeMultiplikator = setup.BodySizeMultiplikator + 0.6f;
@@ -358,12 +357,12 @@ namespace FireFire
 
     public bool IsFullSize()
     {
-      return this.ContentSize.Width + this.refernenzBreite * 0.3f >= 650;
+      return this.ContentSize.Width + this.referenzBreite * 0.3f >= 650;
     }
 
     public void MakeShorter()
     {
-      this.nextWidth = this.ContentSize.Width - this.refernenzBreite * 0.3f;
+      this.nextWidth = this.ContentSize.Width - this.referenzBreite * 0.3f;
       if (this.nextWidth > 50)
       {
         setup.BodySizeMultiplikator = setup.BodySizeMultiplikator - 0.6f;
@@ -374,11 +373,11 @@ namespace FireFire
 
     public void MakeStandard()
     {
-      this.nextWidth = this.refernenzBreite;
-      if (this.refernenzBreite != this.ContentSize.Width)
+      this.nextWidth = this.referenzBreite;
+      if (this.referenzBreite != this.ContentSize.Width)
       {
         setup.BodySizeMultiplikator = 0;
-        this.direction = this.refernenzBreite > this.ContentSize.Width ? 1 : -1;
+        this.direction = this.referenzBreite > this.ContentSize.Width ? 1 : -1;
         this.ChangeSizeByAnimation();
       }
     }
@@ -389,7 +388,7 @@ namespace FireFire
       if (this.nextWidth != this.ContentSize.Width)
       {
         setup.BodySizeMultiplikator = -1.2f;
-        this.direction = this.refernenzBreite > this.ContentSize.Width ? 1 : -1;
+        this.direction = this.referenzBreite > this.ContentSize.Width ? 1 : -1;
         this.ChangeSizeByAnimation();
       }
     }

@@ -102,16 +102,16 @@ namespace FireFire
             fixture.filter.maskBits = (ushort)(Category.Grenze ^ Category.Protagonist);
             Body.CreateFixture(fixture);
 
-            var ciclr = new b2CircleShape();
-            ciclr.Radius = 0.40f;
-            var body = new b2FixtureDef();
-            body.shape = ciclr;
-            body.density = 0.100f;
-            body.friction = 0.6f; ;
-            body.filter.categoryBits = (ushort)Category.Fenster;
-            body.filter.maskBits = (ushort)(Category.Grenze ^ Category.Protagonist);
-            body.isSensor = true;
-            Body.CreateFixture(body);
+            var circle = new b2CircleShape();
+            circle.Radius = 0.40f;
+            var circleFixture = new b2FixtureDef();
+            circleFixture.shape = circle;
+            circleFixture.density = 0.100f;
+            circleFixture.friction = 0.6f; ;
+            circleFixture.filter.categoryBits = (ushort)Category.Fenster;
+            circleFixture.filter.maskBits = (ushort)(Category.Grenze ^ Category.Protagonist);
+            circleFixture.isSensor = true;
+            Body.CreateFixture(circleFixture);
         }
 
         private b2Fixture FeuerFixture { get { return Body.FixtureList; } }
@@ -411,12 +411,12 @@ namespace FireFire
                         else if (!Fenster.IsOpened)
                         {
                             WarningBevoreBreakWindow();
-                            Action<float> why = t =>
+                            Action<float> breakWindow = t =>
                             {
                                 if (!Fenster.IsOpened)
                                     Fenster.Break();
                             };
-                            ScheduleOnce(why, 3);
+                            ScheduleOnce(breakWindow, 3);
                         }
                         else
                         {
@@ -478,8 +478,8 @@ namespace FireFire
                 if (Settings.FunkenErlaubt)
                 {
                     int chance = Settings.FunkenChance;
-                    var tryi = burnStufe == 0 ? chance : chance/burnStufe;
-                    var rnd = CCRandom.Next(0,tryi);
+                    var upperBound = burnStufe == 0 ? chance : chance/burnStufe;
+                    var rnd = CCRandom.Next(0,upperBound);
                     return rnd == 0;
                 }
                 else

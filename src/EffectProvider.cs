@@ -32,9 +32,9 @@ namespace FireFire
 
 				Console.WriteLine("----      CACHE   ---------------------------------- " + antiBurnEffectCache.Count);
 
-				var x = CreateNewAntiBurnEffect();
-				antiBurnEffectCache.Add(x);
-				return x;
+				var effect = CreateNewAntiBurnEffect();
+				antiBurnEffectCache.Add(effect);
+				return effect;
 			}
 		}
 

@@ -81,9 +81,9 @@ namespace FireFire
 				punkte.AddChild (pd[i]);
 			}
 
-			var scale = LM.I.MainWindow.WindowSizeInPixels;
-			var layerWidth = scale.Width;
-			var layerHeight = scale.Height;
+			var windowSize = LM.I.MainWindow.WindowSizeInPixels;
+			var layerWidth = windowSize.Width;
+			var layerHeight = windowSize.Height;
 			punkte.Position = new CCPoint (layerWidth - width - WRS(10), layerHeight - WRS(30));
 		}
 

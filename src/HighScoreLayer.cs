@@ -190,13 +190,13 @@ namespace FireFire
         {
             get
             {
-                var bidlBreite = parent.VisibleBoundsWorldspace.Size.Width;
-                var bitldHöhe = parent.VisibleBoundsWorldspace.Size.Height;
+                var bildBreite = parent.VisibleBoundsWorldspace.Size.Width;
+                var bildHöhe = parent.VisibleBoundsWorldspace.Size.Height;
 
-                float myScale = (float) (bitldHöhe/1800f);
-                if (1200*myScale > bidlBreite)
+                float myScale = bildHöhe/1800f;
+                if (1200*myScale > bildBreite)
                 {
-                    myScale = (float) (bidlBreite/1200f);
+                    myScale = bildBreite/1200f;
                 }
 
                 return myScale;

@@ -19,15 +19,15 @@ namespace FireFire
         {
 
             #region create body
-            b2BodyDef jumpingToyDef = new b2BodyDef();
+            b2BodyDef bodyDef = new b2BodyDef();
 
-            jumpingToyDef.type = b2BodyType.b2_dynamicBody;
-            jumpingToyDef.position = new b2Vec2(PtM(Position.X), PtM(Position.Y));
+            bodyDef.type = b2BodyType.b2_dynamicBody;
+            bodyDef.position = new b2Vec2(PtM(Position.X), PtM(Position.Y));
 
-            jumpingToyDef.linearVelocity = new b2Vec2(CCRandom.GetRandomFloat(-8.8f,8.8f),CCRandom.GetRandomFloat(-2f,15f));
-            jumpingToyDef.angularVelocity = CCRandom.GetRandomFloat(-15.5f,15.5f);
+            bodyDef.linearVelocity = new b2Vec2(CCRandom.GetRandomFloat(-8.8f,8.8f),CCRandom.GetRandomFloat(-2f,15f));
+            bodyDef.angularVelocity = CCRandom.GetRandomFloat(-15.5f,15.5f);
 
-            Body = world.CreateBody(jumpingToyDef);
+            Body = world.CreateBody(bodyDef);
             if (Body == null)
             {
                 Parent.RemoveChild(this, true);
@@ -89,9 +89,9 @@ namespace FireFire
             }
             else if (otherFixture.Body != null)
             {
-                var bottleSpeedX = Math.Abs(otherFixture.Body.LinearVelocity.x);
-                var bottleSpeedY = Math.Abs(otherFixture.Body.LinearVelocity.y);
-                if (!otherFixture.Is(Category.Grenze) && (bottleSpeedY > 19 || bottleSpeedX > 16))
+                var otherSpeedX = Math.Abs(otherFixture.Body.LinearVelocity.x);
+                var otherSpeedY = Math.Abs(otherFixture.Body.LinearVelocity.y);
+                if (!otherFixture.Is(Category.Grenze) && (otherSpeedY > 19 || otherSpeedX > 16))
                 {
                     if (otherFixture.Is(Category.Protagonist))
                     {
@@ -123,22 +123,22 @@ namespace FireFire
 
         void CreateGlasSplitter()
         {
-            CCParticleExplosion washer = new CCParticleExplosion(Position);
-            washer.TotalParticles = 35;
-            washer.StartColor = new CCColor4F(224, 253, 255, 255);
-            washer.StartColor = new CCColor4F(224, 253, 255, 255);
-            washer.StartSize = 2;
-            washer.EndSize = 5;
-            washer.Life = 0.05f;
-            washer.Speed = 290;
+            CCParticleExplosion splitter = new CCParticleExplosion(Position);
+            splitter.TotalParticles = 35;
+            splitter.StartColor = new CCColor4F(224, 253, 255, 255);
+            splitter.StartColor = new CCColor4F(224, 253, 255, 255);
+            splitter.StartSize = 2;
+            splitter.EndSize = 5;
+            splitter.Life = 0.05f;
+            splitter.Speed = 290;
             CCSpriteFrame sf = GameAssets.GetItem("Flasche-4");
-            washer.Texture = sf.Texture;
-            washer.TextureRect = sf.TextureRectInPixels;
-            washer.Scale = 0.85f;
-            washer.BlendFunc = CCBlendFunc.AlphaBlend;
-            washer.AutoRemoveOnFinish = true;
+            splitter.Texture = sf.Texture;
+            splitter.TextureRect = sf.TextureRectInPixels;
+            splitter.Scale = 0.85f;
+            splitter.BlendFunc = CCBlendFunc.AlphaBlend;
+            splitter.AutoRemoveOnFinish = true;
             if (CCFenster.WinExplBatch != null)
-                CCFenster.WinExplBatch.AddChild(washer);
+                CCFenster.WinExplBatch.AddChild(splitter);
         }
 
         void CreateSchrottTeile(bool onBoden)

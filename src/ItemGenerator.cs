@@ -110,7 +110,7 @@ namespace FireFire
                     else
                         return ItemEdelstein.GetEdelStein(EdelsteinTyp.Random);
                 case 1:
-                    if (CCProtagonist.LastGaravityScale != CCProtagonist.MaxGravityScale)
+                    if (CCProtagonist.LastGravityScale != CCProtagonist.MaxGravityScale)
                         return new ItemSpeedUp();
                     else
                         return ItemEdelstein.GetEdelStein(EdelsteinTyp.Violet);

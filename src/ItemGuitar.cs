@@ -143,14 +143,14 @@ namespace FireFire
                     {
                         parent.DestroyGuitar();
                     }
-                    ScheduleOnce(dz, 0.05f);
+                    ScheduleOnce(PushOffRampe, 0.05f);
                 }
                 catch
                 {
                 }
             }
 
-            void dz(float t)
+            void PushOffRampe(float t)
             {
                 var xforce = CCRandom.GetRandomFloat(-1.5f, 1.5f);
                 var yforce = CCRandom.GetRandomFloat(0.6f, 1.5f);
@@ -249,14 +249,14 @@ namespace FireFire
                 {
                     DestroyGuitar(500);
                 }
-                ScheduleOnce(dy, 0.05f);
+                ScheduleOnce(PushOffRampe, 0.05f);
             }
             catch
             {
             }
         }
 
-        void dy(float t)
+        void PushOffRampe(float t)
         {
             {
                 var xforce = CCRandom.GetRandomFloat(-1.8f, 1.8f);

@@ -123,21 +123,21 @@ namespace FireFire
             {
                 ScheduleOnce(t =>
                 {
-                    var llj = new b2RevoluteJointDef();
+                    var jointDef = new b2RevoluteJointDef();
 
                     if (CCRandom.GetRandomInt(0, 1) == 0)
                     {
-                        llj.localAnchorA.Set(-0.75f, 0.83f);
-                        llj.localAnchorB.Set(-0.5f, 0.2f);
+                        jointDef.localAnchorA.Set(-0.75f, 0.83f);
+                        jointDef.localAnchorB.Set(-0.5f, 0.2f);
                     }
                     else
                     {
-                        llj.localAnchorA.Set(0.3f, 0.54f);
-                        llj.localAnchorB.Set(0.46f, -0.2f);
+                        jointDef.localAnchorA.Set(0.3f, 0.54f);
+                        jointDef.localAnchorB.Set(0.46f, -0.2f);
                     }
 
-                    llj.CollideConnected = false;
-                    RejoinJoint("ElektroLeiste", llj);
+                    jointDef.CollideConnected = false;
+                    RejoinJoint("ElektroLeiste", jointDef);
                 }, 0);
             }
         }

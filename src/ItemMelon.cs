@@ -452,8 +452,8 @@ namespace FireFire
                 liste.Add(new CCMelonSchrott(CCRandom.GetRandomInt(5, 6), this, this.Position));
                 if (CCRandom.GetRandomInt(0, 1) == 0)
                     liste.Add(new CCMelonSchrott(CCRandom.GetRandomInt(5, 6), this, this.Position));
-                foreach (var nr in liste)
-                    LM.I.Level.Movables.Add(nr);
+                foreach (var teil in liste)
+                    LM.I.Level.Movables.Add(teil);
                 CreateExplosionSplitter(this.Position);
                 Body.SetActive(false);
                 ReadyForDestroy = true;

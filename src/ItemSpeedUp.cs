@@ -12,9 +12,9 @@ namespace FireFire
 
         public override void DoAction()
         {
-            foreach (var item in GetProtagonisten())
+            foreach (var protagonist in GetProtagonisten())
             {
-                item.EncreaseGravity();
+                protagonist.EncreaseGravity();
             }
         }
     }
@@ -29,9 +29,9 @@ namespace FireFire
 
         public override void DoAction()
         {
-            foreach (var item in GetProtagonisten())
+            foreach (var protagonist in GetProtagonisten())
             {
-                item.DecreaseGravity();
+                protagonist.DecreaseGravity();
             }
         }
     }
@@ -46,9 +46,9 @@ namespace FireFire
 
         public override void DoAction()
         {
-            foreach (var item in GetProtagonisten())
+            foreach (var protagonist in GetProtagonisten())
             {
-                item.EncreaseReco();
+                protagonist.EncreaseReco();
             }
         }
     }
@@ -63,9 +63,9 @@ namespace FireFire
 
         public override void DoAction()
         {
-            foreach (var item in GetProtagonisten())
+            foreach (var protagonist in GetProtagonisten())
             {
-                item.EncreaseRecoStrong();
+                protagonist.EncreaseRecoStrong();
             }
         }
     }
@@ -80,9 +80,9 @@ namespace FireFire
 
         public override void DoAction()
         {
-            foreach (var item in GetProtagonisten())
+            foreach (var protagonist in GetProtagonisten())
             {
-                item.DecreaseReco();
+                protagonist.DecreaseReco();
             }
         }
     }

@@ -38,15 +38,15 @@ namespace FireFire
 
         protected override void OnCreateBody(b2World world)
         {
-            b2BodyDef jumpingToyDef = new b2BodyDef();
+            b2BodyDef bodyDef = new b2BodyDef();
 
-            jumpingToyDef.type = b2BodyType.b2_dynamicBody;
-            jumpingToyDef.position = new b2Vec2(PtM(Position.X), PtM(Position.Y));
+            bodyDef.type = b2BodyType.b2_dynamicBody;
+            bodyDef.position = new b2Vec2(PtM(Position.X), PtM(Position.Y));
 
-            jumpingToyDef.linearVelocity = new b2Vec2(CCRandom.Next(-4, 4), CCRandom.Next(-6, 0));
-            jumpingToyDef.angularVelocity = CCRandom.Next(-14, 14);
+            bodyDef.linearVelocity = new b2Vec2(CCRandom.Next(-4, 4), CCRandom.Next(-6, 0));
+            bodyDef.angularVelocity = CCRandom.Next(-14, 14);
 
-            Body = world.CreateBody(jumpingToyDef);
+            Body = world.CreateBody(bodyDef);
 
             b2PolygonShape bodyShape = new b2PolygonShape();
 
@@ -155,21 +155,21 @@ namespace FireFire
 
         protected void ShowExplosionSplitter()
         {
-            var washer = new CCParticleExplosion(Position);
-            washer.TotalParticles = 150;
-            washer.StartColor = new CCColor4F(0, 0, 0, 255);
-            washer.StartColor = new CCColor4F(0, 0, 0, 255);
-            washer.StartSize = 5;
-            washer.EndSize = 10;
-            washer.Life = 0.05f;
-            washer.Speed = 290;
+            var splitter = new CCParticleExplosion(Position);
+            splitter.TotalParticles = 150;
+            splitter.StartColor = new CCColor4F(0, 0, 0, 255);
+            splitter.StartColor = new CCColor4F(0, 0, 0, 255);
+            splitter.StartSize = 5;
+            splitter.EndSize = 10;
+            splitter.Life = 0.05f;
+            splitter.Speed = 290;
             CCSpriteFrame sf = GameAssets.GetItem("Brandloch");
-            washer.Texture = sf.Texture;
-            washer.TextureRect = sf.TextureRectInPixels;
-            washer.Scale = 0.85f;
-            washer.AutoRemoveOnFinish = true;
+            splitter.Texture = sf.Texture;
+            splitter.TextureRect = sf.TextureRectInPixels;
+            splitter.Scale = 0.85f;
+            splitter.AutoRemoveOnFinish = true;
             if (CCFenster.WinExplBatch != null)
-                CCFenster.WinExplBatch.AddChild(washer);
+                CCFenster.WinExplBatch.AddChild(splitter);
 
 
             var fire = new CCParticleFire(Position);

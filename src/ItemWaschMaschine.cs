@@ -87,45 +87,45 @@ namespace FireFire
             fixtureDef.filter.categoryBits = (ushort)Category.Schrott;
             fixtureDef.filter.maskBits = (ushort)(Category.Protagonist | Category.Schrott | Category.Boden | Category.Balken | Category.Rampe | Category.Grenze);
             Body.CreateFixture(fixtureDef);
-            b2WeldJointDef prison = new b2WeldJointDef();
-            prison.BodyA = this.Body;
-            prison.BodyB = this.jointSprites[0].Body;
+            b2WeldJointDef weldDef = new b2WeldJointDef();
+            weldDef.BodyA = this.Body;
+            weldDef.BodyB = this.jointSprites[0].Body;
 
-            prison.localAnchorB = new b2Vec2(0, -1.06f);
-            prison.CollideConnected = false;
-            joints.Add(World.CreateJoint(prison));
+            weldDef.localAnchorB = new b2Vec2(0, -1.06f);
+            weldDef.CollideConnected = false;
+            joints.Add(World.CreateJoint(weldDef));
 
-            b2WeldJointDef prison2 = new b2WeldJointDef();
-            prison2.BodyA = this.Body;
-            prison2.BodyB = this.jointSprites[1].Body;
+            b2WeldJointDef weldDef2 = new b2WeldJointDef();
+            weldDef2.BodyA = this.Body;
+            weldDef2.BodyB = this.jointSprites[1].Body;
 
-            prison2.localAnchorB.Set(0.1f, -0.07f);
-            prison2.CollideConnected = false;
-            joints.Add(World.CreateJoint(prison2));
+            weldDef2.localAnchorB.Set(0.1f, -0.07f);
+            weldDef2.CollideConnected = false;
+            joints.Add(World.CreateJoint(weldDef2));
 
-            b2WeldJointDef prison3 = new b2WeldJointDef();
-            prison3.BodyA = this.Body;
-            prison3.BodyB = this.jointSprites[2].Body;
+            b2WeldJointDef weldDef3 = new b2WeldJointDef();
+            weldDef3.BodyA = this.Body;
+            weldDef3.BodyB = this.jointSprites[2].Body;
 
-            prison3.localAnchorB = new b2Vec2(-0.8f, 0);
-            prison3.CollideConnected = false;
-            joints.Add(World.CreateJoint(prison3));
+            weldDef3.localAnchorB = new b2Vec2(-0.8f, 0);
+            weldDef3.CollideConnected = false;
+            joints.Add(World.CreateJoint(weldDef3));
 
-            b2WeldJointDef prison4 = new b2WeldJointDef();
-            prison4.BodyA = this.Body;
-            prison4.BodyB = this.jointSprites[3].Body;
+            b2WeldJointDef weldDef4 = new b2WeldJointDef();
+            weldDef4.BodyA = this.Body;
+            weldDef4.BodyB = this.jointSprites[3].Body;
 
-            prison4.localAnchorB = new b2Vec2(-0.39f, 0.8f);
-            prison4.CollideConnected = false;
-            joints.Add(World.CreateJoint(prison4));
+            weldDef4.localAnchorB = new b2Vec2(-0.39f, 0.8f);
+            weldDef4.CollideConnected = false;
+            joints.Add(World.CreateJoint(weldDef4));
 
-            b2WeldJointDef prison5 = new b2WeldJointDef();
-            prison5.BodyA = this.Body;
-            prison5.BodyB = this.jointSprites[4].Body;
+            b2WeldJointDef weldDef5 = new b2WeldJointDef();
+            weldDef5.BodyA = this.Body;
+            weldDef5.BodyB = this.jointSprites[4].Body;
 
-            prison5.localAnchorB = new b2Vec2(0.075f, 1f);
-            prison5.CollideConnected = false;
-            joints.Add(World.CreateJoint(prison5));
+            weldDef5.localAnchorB = new b2Vec2(0.075f, 1f);
+            weldDef5.CollideConnected = false;
+            joints.Add(World.CreateJoint(weldDef5));
         }
 
         public override void OnBeginContact(b2Fixture myFixture, b2Fixture otherFixture, Box2D.Dynamics.Contacts.b2Contact contact)
@@ -315,12 +315,12 @@ namespace FireFire
                 Body = world.CreateBody(bodyDef);
 
                 // Define a circle shape for our dynamic body.
-                b2CircleShape dynamicBox = new b2CircleShape();
-                dynamicBox.Radius = 0.4f;
+                b2CircleShape dynamicCircle = new b2CircleShape();
+                dynamicCircle.Radius = 0.4f;
 
                 // Define the dynamic body fixture.
                 b2FixtureDef fixtureDef = new b2FixtureDef();
-                fixtureDef.shape = dynamicBox;
+                fixtureDef.shape = dynamicCircle;
 
                 // Set the density to be non-zero, so it will be dynamic.
                 fixtureDef.density = 0.2f;

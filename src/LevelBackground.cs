@@ -44,9 +44,9 @@ namespace FireFire
 
 			var color = new CCColor4B(20,120, 38,255);
 			float blackHeight = (layerHeight - BoundingBoxTransformedToWorld.Size.Height) / 2f;
-			CCDrawNode bla = new CCDrawNode();
-			bla.DrawRect (new CCRect (0,0,ContentSize.Width,-5-blackHeight/referenzScale), color, 3, color);
-			AddChild(bla, 0);
+			CCDrawNode fuellungUnten = new CCDrawNode();
+			fuellungUnten.DrawRect (new CCRect (0,0,ContentSize.Width,-5-blackHeight/referenzScale), color, 3, color);
+			AddChild(fuellungUnten, 0);
 
 			ScheduleOnce (SimuliereWindImGarten, 1f);
 		}
@@ -69,10 +69,10 @@ namespace FireFire
 
 		void SimuliereWindImGarten (float dt = 0)
 		{
-			int index = CCRandom.GetRandomInt(0, 1) == 0 ? -1 : 1;
+			int richtung = CCRandom.GetRandomInt(0, 1) == 0 ? -1 : 1;
 			float interZeit = CCRandom.GetRandomInt(4, 10) / 10f;
 			float winkel = CCRandom.GetRandomInt (1, 60) / 10f;
-			CCSkewTo sk = new CCSkewTo(interZeit, winkel * index, 0);
+			CCSkewTo sk = new CCSkewTo(interZeit, winkel * richtung, 0);
 			garten.RunAction(sk);
 			ScheduleOnce (
 				(t) =>

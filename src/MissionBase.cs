@@ -282,9 +282,9 @@ namespace FireFire
 
         private void BurnBurningWindow()
         {
-            var Wohnungen = GetWohnungen(WSelector.Burning);
+            var burningWohnungen = GetWohnungen(WSelector.Burning);
             var list = new List<CCWohnung>();
-            foreach(var w in Wohnungen)
+            foreach(var w in burningWohnungen)
             {
                 if (w.BurnStufe < CCWohnung.MaxBurn) list.Add(w);
             }

@@ -152,12 +152,12 @@ namespace FireFire
 
 			if (EtagenAnzahl > 2)
 			{
-				var safety = CCRandom.GetRandomInt(0, 100);
+				var roll = CCRandom.GetRandomInt(0, 100);
 
 				if (CCRandom.GetRandomInt(0, 80) == 64)
 					GetZufallWohnung().Fenster.Open();
 
-				if (safety == 49 && LM.I.LevelCount > 2)
+				if (roll == 49 && LM.I.LevelCount > 2)
 					GetZufallWohnung().ThrowOutOfWindow(ItemGenerator.GenerateItem("BasketBall"));
 
 
@@ -172,10 +172,10 @@ namespace FireFire
 
 			if (EtagenAnzahl > 3)
 			{
-				var safety = CCRandom.GetRandomInt(0, 100);
-				if (safety == 99)
+				var roll = CCRandom.GetRandomInt(0, 100);
+				if (roll == 99)
 					GetZufallWohnung().ThrowOutOfWindow(ItemGenerator.GenerateItem("Tv"));
-				else if (safety == 48)
+				else if (roll == 48)
 				{
 					var opened = GetWohnungen(WSelector.Opened).Zufall();
 					if (opened != null) opened.Fenster.Close();
@@ -184,11 +184,11 @@ namespace FireFire
 
 			if (EtagenAnzahl > 4)
 			{
-				var safety = CCRandom.GetRandomInt(0, 100);
+				var roll = CCRandom.GetRandomInt(0, 100);
 
 
 
-				if (safety == 96)
+				if (roll == 96)
 				{
 					var item = ItemGenerator.GenerateRandomGoodActionItem(false);
 					CCPhysicsSprite sprite;
@@ -198,7 +198,7 @@ namespace FireFire
 
 					GetZufallWohnung().ThrowOutOfWindow(sprite);
 				}
-				else if (safety == 57)
+				else if (roll == 57)
 					GetZufallWohnung().ThrowOutOfWindow(new ItemGuitar());
 			}
 

@@ -31,8 +31,8 @@ namespace FireFire
             sprBack.ContentSize = VisibleBoundsWorldspace.Size;
             AddChild(sprBack);
 
-            int add = CCRandom.GetRandomInt(1, 2);
-            var spr = new CCSprite($"UiElements/Werbung{add}");
+            int werbungNr = CCRandom.GetRandomInt(1, 2);
+            var spr = new CCSprite($"UiElements/Werbung{werbungNr}");
             spr.AnchorPoint = CCPoint.AnchorUpperLeft;
             spr.Position = new CCPoint(0, h);
             spr.Scale = ReferenzScale * 1.5f;

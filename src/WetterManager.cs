@@ -191,8 +191,8 @@ namespace FireFire
             if (ein)
                 LM.I.Level.Layer.AddChild(HimmelGewitter, 8);
 
-            Action<float> himmelDunkler = null;
-            Action<float> himmelDunkler2 = t =>
+            Action<float> himmelBlende = null;
+            Action<float> himmelAusblenden = t =>
             {
                 if (HimmelGewitter.StartOpacity - 4 > 0)
                     HimmelGewitter.StartOpacity -= 4;
@@ -200,22 +200,22 @@ namespace FireFire
                 {
                     HimmelGewitter.StartOpacity = 0;
                     LM.I.Level.Layer.RemoveChild(HimmelGewitter);
-                    LM.I.Level.Layer.Unschedule(himmelDunkler);
+                    LM.I.Level.Layer.Unschedule(himmelBlende);
                 }
             };
-            Action<float> himmelDunkler1 = t =>
+            Action<float> himmelEinblenden = t =>
             {
                 if (HimmelGewitter.StartOpacity + 4 < 255)
                     HimmelGewitter.StartOpacity += 4;
                 else
                 {
                     HimmelGewitter.StartOpacity = 255;
-                    LM.I.Level.Layer.Unschedule(himmelDunkler);
+                    LM.I.Level.Layer.Unschedule(himmelBlende);
                 }
             };
 
-            himmelDunkler = ein ? himmelDunkler1 : himmelDunkler2;
-            LM.I.Level.Layer.Schedule(himmelDunkler, 0.3f);
+            himmelBlende = ein ? himmelEinblenden : himmelAusblenden;
+            LM.I.Level.Layer.Schedule(himmelBlende, 0.3f);
         }
 
         private void BlendeRegenSound(bool ein)
