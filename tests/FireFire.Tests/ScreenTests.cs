@@ -132,7 +132,7 @@ namespace FireFire.Tests
                     game.Choose("HighScore");
                     Assert.True(RunUntilLoaded(game, () => Shows<CCLabelTtf>(game, "Online data loaded."), 10));
                     Assert.True(Shows<ScoreLine>(game, name));
-                    Assert.True(game.RunUntil(() => Shows<CCLabelTtf>(game, "World best fire killer!"), 7));
+                    Assert.True(RunUntilLoaded(game, () => Shows<CCLabelTtf>(game, "World best fire killer!"), 10)); // the loader thread schedules the switch
                     Assert.True(Shows<ScoreLine>(game, name));
                     game.Choose();
                     Assert.True(game.RunUntil(() => InMenu(game), 1));
