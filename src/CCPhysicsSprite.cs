@@ -44,11 +44,7 @@ namespace FireFire
         public void AddToWorld(b2World world)
         {
                 World = world;
-                try
-                {
-                    OnCreateBody(world);
-                }
-                catch { }
+                OnCreateBody(world);
 
                 if (Body != null)
                 {

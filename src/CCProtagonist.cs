@@ -267,7 +267,7 @@ namespace FireFire
       this.blutSpritzer = new CCParticleExplosion(this.blut.Position);
       this.blutSpritzer.TotalParticles = 30;
       this.blutSpritzer.StartColor = new CCColor4F(1, 0, 0, 1);
-      this.blutSpritzer.StartColor = new CCColor4F(1, 0, 0, 1);
+      this.blutSpritzer.EndColor = new CCColor4F(1, 0, 0, 1);
       this.blutSpritzer.Life = 0.5f;
       this.blutSpritzer.Speed = 190;
       this.blutSpritzer.StopSystem();

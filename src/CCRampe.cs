@@ -101,7 +101,7 @@ namespace FireFire
 
     private void AdjustChildren()
     {
-      this.schatten.Position = new CCPoint(this.BoundingBox.Size.Center.X, -24f);
+      this.schatten.Position = new CCPoint(this.ContentSize.Center.X, -24f);
       this.schatten.ContentSize = new CCSize(this.ContentSize.Width * 1.5f, this.schatten.ContentSize.Height);
       this.left.Position = new CCPoint(4, 0);
       this.right.Position = new CCPoint(this.ContentSize.Width - 4, 0);
@@ -388,7 +388,7 @@ namespace FireFire
       if (this.nextWidth != this.ContentSize.Width)
       {
         setup.BodySizeMultiplikator = -1.2f;
-        this.direction = this.referenzBreite > this.ContentSize.Width ? 1 : -1;
+        this.direction = this.nextWidth > this.ContentSize.Width ? 1 : -1;
         this.ChangeSizeByAnimation();
       }
     }

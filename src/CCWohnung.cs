@@ -61,7 +61,7 @@ namespace FireFire
 
         private static CCSpriteFrame GetRandomTapete()
         {
-            int rnd = CCRandom.Next(0,tapeten.Count-1);
+            int rnd = CCRandom.Next(0,tapeten.Count);
             return tapeten[rnd];
         }
 

@@ -62,10 +62,10 @@ namespace FireFire
                 dataStream.Write (bytes, 0, bytes.Length);
                 dataStream.Close ();
 
-                WebResponse myWebResponse = myWeb.GetResponse ();
+                using WebResponse myWebResponse = myWeb.GetResponse ();
 
                 dataStream = myWebResponse.GetResponseStream ();
-                StreamReader myStreamReader = new StreamReader (dataStream);
+                using StreamReader myStreamReader = new StreamReader (dataStream);
                 string result = myStreamReader.ReadToEnd ();
 
                 myStreamReader.Close ();

@@ -126,7 +126,7 @@ namespace FireFire
             CCParticleExplosion splitter = new CCParticleExplosion(Position);
             splitter.TotalParticles = 35;
             splitter.StartColor = new CCColor4F(224, 253, 255, 255);
-            splitter.StartColor = new CCColor4F(224, 253, 255, 255);
+            splitter.EndColor = new CCColor4F(224, 253, 255, 255);
             splitter.StartSize = 2;
             splitter.EndSize = 5;
             splitter.Life = 0.05f;

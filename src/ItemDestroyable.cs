@@ -117,18 +117,12 @@ namespace FireFire
 
         protected void RejoinJoint(string name, b2JointDef newJoin)
         {
-            try
+            if (this.joints.ContainsKey(name))
             {
-                if (this.joints.ContainsKey(name))
-                {
-                    World.DestroyJoint(this.joints[name]);
-                    newJoin.BodyA = Body;
-                    newJoin.BodyB = GetBodyOf(name);
-                    this.joints[name] = World.CreateJoint(newJoin);
-                }
-            }
-            catch
-            {
+                World.DestroyJoint(this.joints[name]);
+                newJoin.BodyA = Body;
+                newJoin.BodyB = GetBodyOf(name);
+                this.joints[name] = World.CreateJoint(newJoin);
             }
         }
 
@@ -164,7 +158,7 @@ namespace FireFire
             var explo = new CCParticleExplosion(Position);
             explo.TotalParticles = 70;
             explo.StartColor = new CCColor4F(224, 253, 255, 255);
-            explo.StartColor = new CCColor4F(224, 253, 255, 255);
+            explo.EndColor = new CCColor4F(224, 253, 255, 255);
             explo.StartSize = 5;
             explo.EndSize = 6;
             explo.Life = 0.045f;

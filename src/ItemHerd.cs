@@ -78,7 +78,7 @@ namespace FireFire
                 var vey = Math.Abs(Body.LinearVelocity.y);
                 if (vex > 5f || vey > 7f)
                 {
-                    OnDestroyHerd();
+                    OnDestroyHerd(true);
                 }
                 else
                 {

@@ -163,7 +163,7 @@ namespace FireFire
             partSys.TotalParticles = 55;
 
             partSys.StartColor = new CCColor4F(224, 253, 255, 255); 
-            partSys.StartColor = new CCColor4F(224, 253, 255, 255); 
+            partSys.EndColor = new CCColor4F(224, 253, 255, 255); 
             partSys.StartSize = 2f;
             partSys.EndSize = 5f;
             partSys.Life = 0.05f;

@@ -158,7 +158,7 @@ namespace FireFire
             var splitter = new CCParticleExplosion(Position);
             splitter.TotalParticles = 150;
             splitter.StartColor = new CCColor4F(0, 0, 0, 255);
-            splitter.StartColor = new CCColor4F(0, 0, 0, 255);
+            splitter.EndColor = new CCColor4F(0, 0, 0, 255);
             splitter.StartSize = 5;
             splitter.EndSize = 10;
             splitter.Life = 0.05f;

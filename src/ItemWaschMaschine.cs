@@ -195,8 +195,8 @@ namespace FireFire
         {
             var emitter = new CCParticleExplosion(this.Position);
             emitter.TotalParticles = 70;
-            emitter.StartColor = new CCColor4F(224f, 253f, 255f, 255f);
-            emitter.StartColor = new CCColor4F(224f, 253f, 255f, 255f);
+            emitter.StartColor = new CCColor4F(224f / 255f, 253f / 255f, 1f, 1f);
+            emitter.EndColor = new CCColor4F(224f / 255f, 253f / 255f, 1f, 1f);
             emitter.StartSize = 5;
             emitter.EndSize = 7;
             emitter.Life = 0.045f;

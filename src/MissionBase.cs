@@ -220,7 +220,7 @@ namespace FireFire
 			
 			if (Protagonisten.Count == 0)
 			{
-                if (!ChangeLevelHasBegan) 
+                if (!ChangeLevelHasBegan && !isGameOver) 
                 {
                     LevelManager.Instance.LiveCount -= 1;
                     Layer.StatusLayer.UpdateHerzenAnzeige();
@@ -232,7 +232,7 @@ namespace FireFire
                 {
                     Layer.ScheduleOnce((t) =>
                                 {
-                                    if(!ChangeLevelHasBegan) 
+                                    if(!ChangeLevelHasBegan && !isGameOver) 
                                     {
                                         AddProtagonist();
                                     }

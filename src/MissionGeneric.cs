@@ -101,13 +101,12 @@ namespace FireFire
 
 			LevelIteration += 1;
 
-			var zufall = GetWohnungen(WSelector.NotBurning).Zufall();
-
 			var zwischenwert = EtagenAnzahl / 2;
 			zwischenwert = zwischenwert == 0 ? 1 : zwischenwert;
 
 			for (int i = 0; i < zwischenwert; i++)
 			{
+				var zufall = GetWohnungen(WSelector.NotBurning).Zufall();
 				var anzahl = (LM.I.LevelCount > 3 ? 3 : 2);
 				AnzuendeMitWarning(zufall, anzahl, CCRandom.GetRandomFloat(1f, 3f));
 

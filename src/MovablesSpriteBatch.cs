@@ -13,17 +13,11 @@ namespace FireFire
 
 		public void Add (CCPhysicsSprite movable, int zOrder = 0)
 		{
-			try
-			{
-				AddChild (movable, zOrder);
-				if(LM.I.Level.Stage.World != null)
-					ScheduleOnce ((t) => {
-						movable.AddToWorld(LM.I.Level.Stage.World); 
-					}, 0);
-			}
-			catch
-			{
-			}
+			AddChild (movable, zOrder);
+			if(LM.I.Level.Stage.World != null)
+				ScheduleOnce ((t) => {
+					movable.AddToWorld(LM.I.Level.Stage.World); 
+				}, 0);
 		}
 
 		public void UpdateTransformByPhysics ()

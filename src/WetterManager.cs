@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CocosSharp;
 using Box2D.Common;
 using Box2D.Dynamics;
@@ -135,19 +136,23 @@ namespace FireFire
             LM.I.Level.Layer.Schedule(wolkenBildung2, 6);
 
             // Regen starten
-            LM.I.Level.Layer.ScheduleOnce(t =>
+            Action<float> regenEin = t2 =>
                 {
-                    LM.I.Level.Layer.ScheduleOnce(t2 =>
-                        {
-                            Rain.ResetSystem();
-                            LM.I.Level.Layer.AddChild(Rain, 201);
-                            BlendeRegenSound(true);
-                        }, 3);
+                    Rain.ResetSystem();
+                    LM.I.Level.Layer.AddChild(Rain, 201);
+                    BlendeRegenSound(true);
+                };
+            Action<float> regenStart = t =>
+                {
+                    LM.I.Level.Layer.ScheduleOnce(regenEin, 3);
 
                     GameSound.PlayGewitterDonner();
-                }, 22);
+                };
+            LM.I.Level.Layer.ScheduleOnce(regenStart, 22);
             WolkenBildung.Add(wolkenBildung);
             WolkenBildung.Add(wolkenBildung2);
+            WolkenBildung.Add(regenStart);
+            WolkenBildung.Add(regenEin);
 
             BlendeGewitterHimmel(true);
         }
@@ -166,7 +171,7 @@ namespace FireFire
                 try
                 {
                     CCWolke wolk;
-                    foreach (CCSprite cld in LM.I.Level.Movables.Children)
+                    foreach (CCSprite cld in LM.I.Level.Movables.Children.Concat(LM.I.Level.Layer.Movables2.Children))
                     {
                         if ((wolk = cld as CCWolke) != null)
                             wolk.FadeOut();
@@ -223,14 +228,14 @@ namespace FireFire
             Action<float> action = null;
             if (ein)
             {
-                // lasse Lautstäke von 0 auf 100 hochschrauben...
+                // lasse Lautstäke von 0 auf 1 hochschrauben...
                 float volume = 0f;
                 RainSound.Play(true);
                 action = t =>
                 {
                     RainSound.SetVolume(volume += 0.05f);
 
-                    if (volume >= 100)
+                    if (volume >= 1)
                         LM.I.Level.Layer.Unschedule(action);
                 };
             }

@@ -47,7 +47,7 @@ namespace FireFire.Play
             var parts = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)
                 return;
-            var n = parts.Skip(1).Select(p => float.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0).ToArray();
+            var n = parts.Skip(1).Select(p => float.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0).Concat(new float[4]).ToArray();
             switch (parts[0])
             {
                 case "wait": RunFrames(n[0]); break;

@@ -43,7 +43,7 @@ namespace FireFire
             Bundle b = this.Intent.GetBundleExtra("scoreBundle");
             CurrentScore = b.GetInt("score");
             tvScoreInfo.ClearComposingText();
-            double eff = 1.0 - ((double)LM.I.GlobalStatistics.FailedJumps / LM.I.GlobalStatistics.Jumps);
+            double eff = LM.I.GlobalStatistics.Jumps == 0 ? 0 : 1.0 - ((double)LM.I.GlobalStatistics.FailedJumps / LM.I.GlobalStatistics.Jumps);
             string LevelEffectiv = Math.Round(eff * 100,0) + "%";
             this.tvScoreInfo.Text = string.Format("Total score: {0}\r\nLevel score: {1}\r\nEffectivity: {2}", LM.I.GlobalStatistics.Points,
                 LM.I.LevelStatistics.Points , LevelEffectiv); 

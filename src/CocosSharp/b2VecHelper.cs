@@ -18,7 +18,7 @@ namespace CocosSharp
 
         internal static CCColor4B ToCCColor4B(this b2Color color)
         {
-            return new CCColor4B(color.r, color.g, color.b, 255f);
+            return new CCColor4B(color.r, color.g, color.b, 1f);
         }
     }
 }

@@ -74,6 +74,24 @@ namespace FireFire.Tests
         }
 
         [Fact]
+        public void TheRampShrinksStepByStepToTheSmallestWithItsShadowBelowItsMiddle()
+        {
+            var g = Start();
+            var ramp = g.Level.Rampe;
+            float width = ramp.ContentSize.Width;
+            ramp.MakeShorter();
+            g.Run(2);
+            float shorter = ramp.ContentSize.Width;
+            Assert.True(shorter < width);
+            ramp.MakeSmallest();
+            g.Run(0.15f);
+            Assert.InRange(ramp.ContentSize.Width, 71, shorter - 1);
+            Assert.True(g.RunUntil(() => ramp.ContentSize.Width == 70, 2));
+            var shadow = ramp.Children.OfType<CCSprite>().Single(s => s.SpriteFrame?.TextureFilename == "RampeSchatten.png");
+            Assert.Equal(35, shadow.PositionX, 1);
+        }
+
+        [Fact]
         public void TheHeroBouncesOnTheRamp()
         {
             var g = Start();
@@ -143,6 +161,16 @@ namespace FireFire.Tests
                 Assert.Equal(Math.Max(0, lives - 2), g.Screen.Split('\n').Count(l => l.Contains("LifeHeart.png")));
             }
             Assert.True(g.RunUntil(() => g.Screen.Contains("\"Game Over\""), 4));
+
+            // once everything burns the game is over: a hero lost then costs no life, and none follows
+            g = Start();
+            foreach (var w in g.Level.Wohnungen)
+                w.Burn(1);
+            DropOnStreet(g, Hero(g));
+            Assert.True(g.RunUntil(() => g.Level.Protagonisten.Count == 0, 2));
+            g.Run(1.5f);
+            Assert.Equal(3, LM.I.LiveCount);
+            Assert.Empty(g.Level.Protagonisten);
         }
 
         [Fact]
@@ -223,6 +251,7 @@ namespace FireFire.Tests
             Assert.True(g.RunUntil(() => bottle.Parent == null, 2));
             Assert.True(Points >= points + 35);
             Assert.NotEmpty(g.Nodes<CCBottleSchrott>());
+            Assert.All(g.Nodes<CCParticleExplosion>(), p => Assert.Equal(p.StartColor, p.EndColor));
 
             g.Run(2);
             var melon = new ItemMelon();
@@ -233,6 +262,17 @@ namespace FireFire.Tests
             Assert.True(g.RunUntil(() => melon.Parent == null, 1));
             Assert.True(Points >= points + 150);
             Assert.NotEmpty(g.Nodes<CCMelonSchrott>());
+            Assert.NotEmpty(g.Nodes<CCParticleExplosion>());
+            Assert.All(g.Nodes<CCParticleExplosion>(), p => Assert.Equal(p.StartColor, p.EndColor));
+
+            // a stove that hits the street hard after more than one ramp contact breaks, and its pieces spin off
+            var herd = Catch(g, new ItemHerd());
+            Assert.True(g.RunUntil(() => herd.RampenContacts == 1, 2));
+            g.Place(herd, new CCPoint(g.Level.Rampe.PositionX, g.Level.Rampe.PositionY + 100), 0, -2);
+            Assert.True(g.RunUntil(() => herd.RampenContacts == 2, 2));
+            g.Place(herd, new CCPoint(100, 400), 0, -15);
+            Assert.True(g.RunUntil(() => herd.Parent == null, 2));
+            Assert.True(g.RunUntil(() => g.Nodes<CCPhysicsSprite>().Any(n => n.GetType().Name == "HerdSchrott" && Math.Abs(n.Body.AngularVelocity) > 5), 1));
         }
 
         [Fact]
@@ -248,14 +288,30 @@ namespace FireFire.Tests
             Assert.True(g.RunUntil(() => WetterManager.IsRainingNow, 30));
             Assert.Contains("CCParticleRain", g.Screen);
 
-            // the next storm rains again
+            // stopped with its clouds, both layers of them fade out
+            Assert.Contains(g.Level.Layer.Movables2.Children, c => c is CCWolke);
             wetter.StopRaining(true);
-            g.Run(21); // the dark sky fades out
+            Assert.True(g.RunUntil(() => !g.Level.Layer.Movables2.Children.Any(c => c is CCWolke), 3));
+            g.Run(18); // the dark sky fades out
             Assert.False(WetterManager.IsRainingNow);
+
+            // the next storm rains again
             wetter.StartRaining();
             Assert.True(g.RunUntil(() => WetterManager.IsRainingNow, 30));
             g.Run(3);
             Assert.Contains("emitting", g.Screen.Split('\n').Single(l => l.StartsWith("CCParticleRain")));
+        }
+
+        [Fact]
+        public void AStormStoppedBeforeItsRainBeginsStaysDry()
+        {
+            var g = Start();
+            var cloud = Catch(g, new ItemRainCloud());
+            Assert.True(g.RunUntil(() => cloud.Parent == null, 2));
+            g.Run(20); // the rain would begin after 25 s
+            g.Level.Layer.Wetter.StopRaining();
+            g.Run(10);
+            Assert.False(WetterManager.IsRainingNow);
         }
 
         [Fact]

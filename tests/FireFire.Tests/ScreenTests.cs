@@ -82,6 +82,15 @@ namespace FireFire.Tests
             Assert.IsType<MainActivity>(Activity.Top);
             Assert.Contains(HighScore.Instance.LocalScores, s => s.Name == "Brandmeister" && s.Score == score);
             Assert.True(game.RunUntil(() => InHighScores(game), 5));
+
+            // a game lost to the fire before any jump
+            var burnt = Game.StartLevel();
+            LM.I.AddPunkte(150, null);
+            burnt.Level.Protagonisten[0].Body.SetActive(false);
+            foreach (var w in burnt.Level.Wohnungen)
+                w.Burn(1);
+            Assert.True(burnt.RunUntil(() => Activity.Top is HighScoreInputActivity, 10));
+            Assert.Contains(Screen.Views<TextView>(Activity.Top), v => v.Text.EndsWith("Effectivity: 0%"));
         }
 
         [Fact]
